@@ -1,0 +1,12 @@
+CREATE TABLE IF NOT EXISTS expensecategory (
+  ExpenseCategoryID INT NOT NULL PRIMARY KEY,
+  ExpenseCategoryName VARCHAR(100) NOT NULL,
+  Deleted TINYINT NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS expensedata (
+  ExpenseDataID INT NOT NULL PRIMARY KEY,
+  ExpenseCategoryID INT NOT NULL,
+  ExpenseName VARCHAR(100) NOT NULL,
+  Ordering INT NOT NULL DEFAULT 0,
+  Deleted TINYINT NOT NULL DEFAULT 0
+);
