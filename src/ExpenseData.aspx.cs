@@ -33,6 +33,7 @@ public class ExpenseData : System.Web.UI.Page, System.Web.SessionState.IRequires
             }
             catch
             {
+                throw;
             }
             if (!IsPostBack)
             {
@@ -74,7 +75,10 @@ public class ExpenseData : System.Web.UI.Page, System.Web.SessionState.IRequires
         ddlExpenseCategory.DataValueField = "ExpenseCategoryID";
         ddlExpenseCategory.DataBind();
 
-        ddlExpenseCategory.SelectedValue = Request.Params.Get("Cat");
+        if (ddlExpenseCategory.Items.FindByValue(Request.Params.Get("Cat")) != null)
+        {
+            ddlExpenseCategory.SelectedValue = Request.Params.Get("Cat");
+        }
     }
 
     protected void GenExpenseDataHtmlTable()
@@ -127,17 +131,25 @@ public class ExpenseData : System.Web.UI.Page, System.Web.SessionState.IRequires
     {
         if (txtExpenseData.Text != "")
         {
-            int maxId = GetMaxExpenseDataID();
-            string sql = "INSERT INTO expensedata \n" 
-                       + "  VALUES (@ExpenseDataID, @ExpenseCategoryID, "
-                       + "@ExpenseName, 0, 0)";
-            
+            new MySqlCommand("LOCK TABLES expensedata WRITE", conn).ExecuteNonQuery();
+            try
+            {
+                int maxId = GetMaxExpenseDataID();
+                string sql = "INSERT INTO expensedata \n" 
+                           + "  VALUES (@ExpenseDataID, @ExpenseCategoryID, "
+                           + "@ExpenseName, 0, 0)";
+                
 
-            MySqlCommand cmd = new MySqlCommand(sql, conn);
-            cmd.Parameters.AddWithValue("@ExpenseDataID", maxId);
-            cmd.Parameters.AddWithValue("@ExpenseCategoryID", ddlExpenseCategory.SelectedValue);
-            cmd.Parameters.AddWithValue("@ExpenseName", txtExpenseData.Text.Trim());
-            cmd.ExecuteNonQuery();
+                MySqlCommand cmd = new MySqlCommand(sql, conn);
+                cmd.Parameters.AddWithValue("@ExpenseDataID", maxId);
+                cmd.Parameters.AddWithValue("@ExpenseCategoryID", ddlExpenseCategory.SelectedValue);
+                cmd.Parameters.AddWithValue("@ExpenseName", txtExpenseData.Text.Trim());
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                new MySqlCommand("UNLOCK TABLES", conn).ExecuteNonQuery();
+            }
         }
         txtExpenseData.Text = "";
 
