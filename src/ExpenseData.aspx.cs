@@ -27,14 +27,7 @@ public class ExpenseData : System.Web.UI.Page, System.Web.SessionState.IRequires
     {
         if (Session["StaffID"] != null)
         {
-            try
-            {
-                conn = dbUtil.EstablishConnection();
-            }
-            catch
-            {
-                throw;
-            }
+            conn = dbUtil.EstablishConnection();
             if (!IsPostBack)
             {
                 BindExpenseDataDDL();
