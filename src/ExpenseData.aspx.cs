@@ -13,7 +13,7 @@ using MySql.Data.MySqlClient;
 
 using POSMySQL.POSControl;
 
-public class ExpenseData : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
+public class ExpenseData : Page, System.Web.SessionState.IRequiresSessionState
 {
     protected DropDownList ddlExpenseCategory;
     protected TextBox txtExpenseData;
@@ -21,7 +21,7 @@ public class ExpenseData : System.Web.UI.Page, System.Web.SessionState.IRequires
     protected HtmlGenericControl tbContent;
     protected HtmlForm form1;
 
-    private POSMySQL.POSControl.CDBUtil dbUtil = new POSMySQL.POSControl.CDBUtil();
+    private CDBUtil dbUtil = new CDBUtil();
     private MySqlConnection conn = new MySqlConnection();
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -111,7 +111,7 @@ public class ExpenseData : System.Web.UI.Page, System.Web.SessionState.IRequires
         {
             if (reader.Read())
             {
-                if (reader["MaxExpenseID"] != System.DBNull.Value)
+                if (reader["MaxExpenseID"] != DBNull.Value)
                 {
                     maxId = Convert.ToInt32(reader["MaxExpenseID"]);
                 }
