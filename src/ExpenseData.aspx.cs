@@ -30,7 +30,7 @@ public class ExpenseData : Page, System.Web.SessionState.IRequiresSessionState
             conn = dbUtil.EstablishConnection();
             if (!IsPostBack)
             {
-                BindExpenseDataDDL();
+                BindExpenseCategoryDDL();
             }
 
             if (Request.Params.Get("act") != null)
@@ -61,7 +61,7 @@ public class ExpenseData : Page, System.Web.SessionState.IRequiresSessionState
     /// <summary>
     /// Binding all expense categories into the Expense Category DDL
     /// </summary>
-    protected void BindExpenseDataDDL()
+    protected void BindExpenseCategoryDDL()
     {
         ddlExpenseCategory.DataSource = GetExpenseCategory();
         ddlExpenseCategory.DataTextField = "ExpenseCategoryName";
@@ -102,7 +102,7 @@ public class ExpenseData : Page, System.Web.SessionState.IRequiresSessionState
         tbContent.InnerHtml = sb.ToString();
     }
 
-    protected int GetMaxExpenseDataID()
+    protected int GetNextExpenseDataID()
     {
         int maxId = 0;
         string sql = "SELECT MAX(ExpenseDataID) AS MaxExpenseID FROM expensedata";
@@ -127,14 +127,14 @@ public class ExpenseData : Page, System.Web.SessionState.IRequiresSessionState
             new MySqlCommand("LOCK TABLES expensedata WRITE", conn).ExecuteNonQuery();
             try
             {
-                int maxId = GetMaxExpenseDataID();
+                int nextId = GetNextExpenseDataID();
                 string sql = "INSERT INTO expensedata \n" 
                            + "  VALUES (@ExpenseDataID, @ExpenseCategoryID, "
                            + "@ExpenseName, 0, 0)";
                 
 
                 MySqlCommand cmd = new MySqlCommand(sql, conn);
-                cmd.Parameters.AddWithValue("@ExpenseDataID", maxId);
+                cmd.Parameters.AddWithValue("@ExpenseDataID", nextId);
                 cmd.Parameters.AddWithValue("@ExpenseCategoryID", ddlExpenseCategory.SelectedValue);
                 cmd.Parameters.AddWithValue("@ExpenseName", txtExpenseData.Text.Trim());
                 cmd.ExecuteNonQuery();
